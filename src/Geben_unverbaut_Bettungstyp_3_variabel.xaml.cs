@@ -14,8 +14,7 @@ namespace Subassembly
 
         /// <summary>
         /// Runs once per process before first use. When the proxy DLL exists but the template is
-        /// absent, it returns early and leaves every method handle null, so the instance methods
-        /// below then fail.
+        /// absent, the existing DLL is loaded as it is.
         /// </summary>
         static Graben_unverbaut_Bettungstyp_3_variabel_V2021()
         {
@@ -37,8 +36,6 @@ namespace Subassembly
                 if (t1 < t2)
                     recompile = true;
             }
-            else
-                return;
 
             if(recompile)
             {
@@ -101,7 +98,7 @@ namespace Subassembly
                 // class fails too.
                 if (res.Errors.HasErrors) 
                 { 
-                    throw new ApplicationException("Failed to compile assembly from source!" + res.Errors.ToString()); 
+                    throw new ApplicationException("Failed to compile assembly from source!" + Environment.NewLine + string.Join(Environment.NewLine, res.Errors.Cast<System.CodeDom.Compiler.CompilerError>())); 
                 } 
 	        } 
         }

@@ -73,12 +73,23 @@ namespace Tests
         }
 
         [Fact]
+        public void ExistingProxyIsLoadedWithoutTheTemplate()
+        {
+            RunHost();
+            File.Delete(Template);
+            var run = RunHost();
+            Assert.Equal(0, run.exitCode);
+            Assert.Equal(Lines(""), run.output);
+        }
+
+        [Fact]
         public void TemplateThatDoesNotCompileFails()
         {
             File.WriteAllText(Template, "public class %SubassemblyClassName_Proxy% { int = 1; }");
             var run = RunHost();
             Assert.NotEqual(0, run.exitCode);
             Assert.Contains("Failed to compile assembly from source!", run.errors);
+            Assert.Contains("error CS1519: Unexpected symbol `='", run.errors);
         }
     }
 }
