@@ -63,13 +63,13 @@ namespace Subassembly
 
         private static void InitializeMethods(string dllFile)
         {
-            // Any load, type lookup or construction failure is swallowed here. The fields stay
-            // null, or only partly set, with no error reported.
+            // Any load, type lookup or construction failure throws out of the static constructor
+            // with its cause, so every later use of this class fails too.
             try
             {
                 Assembly assembly = Assembly.LoadFrom(dllFile);
                 // The type name must match the class the template declares. The true argument
-                // makes a mismatch throw, and the catch below then absorbs it.
+                // makes a mismatch throw, and the catch below then reports it.
                 Type type = assembly.GetType("Autodesk.SubassemblyComposer.CivilRuntime.Graben_unverbaut_Bettungstyp_3_variabel_V2021",true);
                 _DrawMethod = type.GetMethod("Draw");
                 _GetLogicalNamesMethod = type.GetMethod("GetLogicalNames");
@@ -80,6 +80,7 @@ namespace Subassembly
             }
             catch (Exception ex) 
             {
+                throw new ApplicationException("Failed to load the proxy DLL!", ex);
             }
         }
 
